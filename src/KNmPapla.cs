@@ -35,14 +35,13 @@ namespace KNmPaplaBD
 
         /// <summary>
         /// Rebuilds the channel from the stored Set_Appserver values and replays the last
-        /// ProgramLogin payload. It only works after both have been called once. It throws when the
-        /// login returns 1; a login that fails on transport returns 0, so no exception is raised
-        /// here.
+        /// ProgramLogin payload. It only works after both have been called once. It throws, with
+        /// the login's error text, when the login does not return 1.
         /// </summary>
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 1)
 	        {
 		        throw new COMException(g_Txterror);
 	        }
