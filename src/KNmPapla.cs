@@ -19,7 +19,7 @@ namespace KNmPaplaBD
 
         /// <summary>
         /// Client channel to the session-based service. It stays null until Set_Appserver runs, and
-        /// each call to Set_Appserver replaces it.
+        /// each call to Set_Appserver aborts and replaces it.
         /// </summary>
         ServiceReference.IKNmPaplaWCF com;
         /// <summary>
@@ -298,14 +298,16 @@ namespace KNmPaplaBD
 		private string g_valueA ;
 		private string g_valueB ;
         /// <summary>
-        /// Creates a new channel on every call. The values are kept so InicializaServer can rebuild
-        /// the same connection later.
+        /// Creates a new channel on every call and aborts the previous one, which may be broken.
+        /// The values are kept so InicializaServer can rebuild the same connection later.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
 		{
 			g_valueA = valueA;
 			g_valueB = valueB;
 
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<ServiceReference.IKNmPaplaWCF>(valueA, valueB).Channel;
 
 		}

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using KNmPaplaBD;
@@ -167,12 +168,14 @@ namespace KNmPaplaBD.Tests
         public void Reconecta_RepiteElLogin()
         {
             Login(new object[] { "Test", "1.0", "" });
+            var anterior = (IClientChannel)typeof(KNmPapla).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(papla);
             host.Close();
             host = Servicio.Open(port);
             object salida;
             string error;
             Assert.Equal(1, papla.EjecutarSQL(new object[] { "select 7" }, out salida, out error));
             Assert.Equal(new object[] { new object[] { 7L } }, salida);
+            Assert.Equal(CommunicationState.Closed, anterior.State);
 
             Login(new object[] { "" }, 0);
             host.Close();
