@@ -40,7 +40,7 @@ namespace KNmPaplaBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 1)
 	        {
 		        throw new COMException(g_Txterror);
@@ -295,16 +295,16 @@ namespace KNmPaplaBD
 
         #region metodos internos del sistema
 
-		private string g_valueA ;
-		private string g_valueB ;
+		private string g_servidor ;
+		private string g_puerto ;
         /// <summary>
         /// Creates a new channel on every call and aborts the previous one, which may be broken.
         /// The values are kept so InicializaServer can rebuild the same connection later.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
 		{
-			g_valueA = valueA;
-			g_valueB = valueB;
+			g_servidor = valueA;
+			g_puerto = valueB;
 
             if (com != null)
                 ((IClientChannel)com).Abort();
