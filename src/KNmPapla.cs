@@ -155,8 +155,7 @@ namespace KNmPaplaBD
 
             try
             {
-                var retorno = com.AS_DataRequest(ProviderName, data);
-                return retorno;
+                return com.AS_DataRequest(ProviderName, data);
             }
             catch (FaultException ex)
             {
@@ -165,8 +164,7 @@ namespace KNmPaplaBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                var retorno = com.AS_DataRequest(ProviderName, data);
-                return retorno;
+                return com.AS_DataRequest(ProviderName, data);
             }
             catch (TimeoutException ex)
             {
@@ -186,8 +184,7 @@ namespace KNmPaplaBD
 		{
             try
             {
-                var resultado = com.AS_GetProviderNames();
-                return resultado;
+                return com.AS_GetProviderNames();
             }
             catch (FaultException ex)
             {
@@ -196,8 +193,7 @@ namespace KNmPaplaBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                var resultado = com.AS_GetProviderNames();
-                return resultado;
+                return com.AS_GetProviderNames();
             }
             catch (TimeoutException ex)
             {
@@ -213,8 +209,7 @@ namespace KNmPaplaBD
 		{
             try
             {
-                var resultado = com.AS_GetParams(ProviderName, ref OwnerData);
-                return resultado;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -223,8 +218,7 @@ namespace KNmPaplaBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                var resultado = com.AS_GetParams(ProviderName, ref OwnerData);
-                return resultado;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -240,8 +234,7 @@ namespace KNmPaplaBD
 		{
             try
             {
-                var obr = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return obr;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -250,8 +243,7 @@ namespace KNmPaplaBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                var obr = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return obr;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -334,8 +326,7 @@ namespace KNmPaplaBD
                 // wraps the error.
                 var arr = (object[])p_data_in;
                 object[] arr_Out;
-                int valorRetorno;
-                valorRetorno = com.ProgramLogin(arr, out arr_Out, out p_txtError);
+                int valorRetorno = com.ProgramLogin(arr, out arr_Out, out p_txtError);
                 p_data_out = arr_Out;
 
                 return valorRetorno;
@@ -372,7 +363,7 @@ namespace KNmPaplaBD
         /// </summary>
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] arr=null;
+            object[] arr;
 
             // The cast is outside the try, so a non-array input surfaces as an unwrapped
             // InvalidCastException.
@@ -385,8 +376,7 @@ namespace KNmPaplaBD
             try
             {
                 object[] arrOut;
-                int retorno;
-                retorno = com.Generic(arr, out arrOut);
+                int retorno = com.Generic(arr, out arrOut);
                 pDataOUT = arrOut;
                 return retorno;
             }
@@ -488,8 +478,7 @@ namespace KNmPaplaBD
             try
             {
                 var arr = (object[])pDataIN;
-                int retorno = com.GenerarRMT(arr);
-                return retorno;
+                return com.GenerarRMT(arr);
             }
             catch (FaultException ex)
             {
@@ -558,8 +547,7 @@ namespace KNmPaplaBD
                 // The input is cast again from pDataIN because objetos may already hold output
                 // from the failed attempt.
                 var objetos2 = (object[])pDataIN;
-                int retorno2;
-                retorno2 = com.EjecutarSQL(objetos2, out objetos2, out pStError);
+                int retorno2 = com.EjecutarSQL(objetos2, out objetos2, out pStError);
                 pDataOUT = objetos2;
                 return retorno2;
             }
@@ -567,8 +555,7 @@ namespace KNmPaplaBD
             {
                 InicializaServer();
                 var objetos2 = (object[])pDataIN;
-                int retorno2;
-                retorno2 = com.EjecutarSQL(objetos2, out objetos2, out pStError);
+                int retorno2 = com.EjecutarSQL(objetos2, out objetos2, out pStError);
                 pDataOUT = objetos2;
                 return retorno2;
             }
